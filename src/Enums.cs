@@ -85,3 +85,25 @@ public enum MazeExitDirection
     /// </summary>
     Left = 8,
 }
+
+public enum CellType
+{
+    Maze,
+    MazeEdge,
+    MazeExit,
+    Room,
+    RoomEmptyCell,
+    Door
+}
+
+public enum CellRoomEdge
+{
+    /// <summary>
+    /// Zero is kept for a cell that is not on a room's edge, so CreateDoor's default branch catches it.
+    /// </summary>
+    none = 0,
+    top,
+    bottom,
+    left,
+    right
+}

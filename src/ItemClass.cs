@@ -122,7 +122,7 @@ public class ItemClass : MonoBehaviour, IInteractable
         }
 
 
-        if (this._itemValue < 0 && _itemType == ItemInteractionType.PICK_UP)
+        if (this._itemValue < 0 && _itemType == ItemInteractionType.PICKUP)
         {
             debugMessage += " 'Value'";
             debugCounter++;
@@ -164,7 +164,7 @@ public class ItemClass : MonoBehaviour, IInteractable
     {
         // Only interactable pick-ups react. The coins and notice are sent before the object is
         // destroyed.
-        if (this._itemType == ItemInteractionType.PICK_UP && this._isInteractableItem)
+        if (this._itemType == ItemInteractionType.PICKUP && this._isInteractableItem)
         {
             this._UIManager.SetCrosshair();
 

@@ -1513,10 +1513,8 @@ public class MazeGenerator : MonoBehaviour
 
         foreach (var mob in _maze_Mobs)
         {
-            // The distance is measured against y = 0 while mobs sit at _dungeonHeight, so the
-            // height difference shrinks the effective clear radius. For example, with
-            // _dungeonHeight 30, a radius of 4 cells with _cellSize 4 (16 units) clears nothing.
-            if (!((mob.transform.position - new Vector3(xPos, 0, zPos)).magnitude > worldSpaceRadius))
+            // The distance is measured at _dungeonHeight, where the mobs stand.
+            if (!((mob.transform.position - new Vector3(xPos, _dungeonHeight, zPos)).magnitude > worldSpaceRadius))
             {
                 enemiesToRemove.Add(mob);
             }

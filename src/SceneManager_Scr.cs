@@ -388,8 +388,7 @@ public class SceneManager_Scr : MonoBehaviour
         // move player
         _playerObj.transform.position = spawnPos.transform.position;
 
-        // Changes only a copy of the rotation, so the player's rotation is left unchanged.
-        _playerObj.transform.rotation.eulerAngles.Set(spawnPos.transform.rotation.x, 180, spawnPos.transform.rotation.z);
+        _playerObj.transform.rotation = Quaternion.Euler(spawnPos.transform.rotation.x, 180, spawnPos.transform.rotation.z);
         Debug.Log("Player Spawned");
         // control player
         yield return null;
@@ -441,8 +440,7 @@ public class SceneManager_Scr : MonoBehaviour
         // move player
         _playerObj.transform.position = spawnPos.transform.position;
 
-        // Same as in StartGame, this sets a copy, so the player's rotation is left as it was.
-        _playerObj.transform.rotation.eulerAngles.Set(spawnPos.transform.rotation.x, 180, spawnPos.transform.rotation.z);
+        _playerObj.transform.rotation = Quaternion.Euler(spawnPos.transform.rotation.x, 180, spawnPos.transform.rotation.z);
         // control player
         yield return null;
         SetOverworldLoadingScreen(false);
