@@ -13,7 +13,7 @@ using UnityEngine.UI;
 /// </summary>
 public class Game
 {
-    public const string Help = "commands: click <button> | press <key> | hold <key> <frames> | mouse <dx> <dy> | wait <frames> | show | quit";
+    public const string Help = "commands: click <button> | press <key> | hold <key>[+<key>] <frames> | mouse <dx> <dy> | wait <frames> | show | quit";
 
     public Game(bool developerTools = false, int? seed = null, TextWriter output = null)
     {
@@ -51,12 +51,18 @@ public class Game
         return $"Unknown command: {command}\n{Help}";
     }
 
-    string Hold(string keyName, int frames)
+    // Keys joined with '+' are held together, such as W+LeftShift.
+    string Hold(string keyNames, int frames)
     {
-        if (!Enum.TryParse(keyName, out KeyCode key) || !Enum.IsDefined(key)) return $"Unknown key: {keyName}";
-        Input.SetKey(key, true);
+        var keys = new System.Collections.Generic.List<KeyCode>();
+        foreach (string name in keyNames.Split('+'))
+        {
+            if (!Enum.TryParse(name, out KeyCode key) || !Enum.IsDefined(key)) return $"Unknown key: {name}";
+            keys.Add(key);
+        }
+        keys.ForEach(key => Input.SetKey(key, true));
         EngineHost.Frames(frames);
-        Input.SetKey(key, false);
+        keys.ForEach(key => Input.SetKey(key, false));
         EngineHost.Frame();
         return "";
     }

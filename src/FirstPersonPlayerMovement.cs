@@ -89,15 +89,16 @@ public class FirstPersonPlayerMovement : MonoBehaviour
         if (Input.GetKey(KeyCode.A)) { direction -= transform.right; }
 
         bool isMoving = direction.magnitude > 0;
-        bool isSprinting = isMoving && Input.GetKey(KeyCode.LeftShift) && _currentStamina > 0;
+        bool wantsToSprint = isMoving && Input.GetKey(KeyCode.LeftShift);
+        bool isSprinting = wantsToSprint && _currentStamina > 0;
 
-        // Stamina drains while sprinting and refills otherwise.
+        // Stamina drains while sprinting and refills once Left Shift is let go or the player stops.
         float previousStamina = _currentStamina;
         if (isSprinting)
         {
             _currentStamina = Mathf.Clamp(_currentStamina - _staminaDrainPerSecond * Time.deltaTime, 0f, _maxStamina);
         }
-        else if (_currentStamina < _maxStamina)
+        else if (!wantsToSprint && _currentStamina < _maxStamina)
         {
             _currentStamina = Mathf.Clamp(_currentStamina + _staminaRegenPerSecond * Time.deltaTime, 0f, _maxStamina);
         }
