@@ -98,6 +98,8 @@ public class Game
         string outlined = string.Join(", ", EngineHost.Objects.Where(go => go.activeInHierarchy && go.GetComponent<Outline>() is Outline o && o.enabled).Select(go => go.name));
         screen.AppendLine("highlighted: " + (outlined.Length > 0 ? outlined : "nothing"));
         screen.AppendLine($"time scale: {Time.timeScale.ToString(CultureInfo.InvariantCulture)}, cursor: {Cursor.lockState}");
+        if (RenderSettings.skybox != null)
+            screen.AppendLine($"sky: fog {(RenderSettings.fog ? "on" : "off")}, fog end {Math.Round(RenderSettings.fogEndDistance, 1).ToString(CultureInfo.InvariantCulture)}, skybox turned {Math.Round(RenderSettings.skybox.GetFloat("_Rotation"), 1).ToString(CultureInfo.InvariantCulture)}");
         foreach (GameObject go in EngineHost.Objects)
         {
             if (!go.activeInHierarchy || !(go.GetComponent<Canvas>() is Canvas canvas) || !canvas.enabled) continue;
