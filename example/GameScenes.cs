@@ -2,6 +2,7 @@ using System;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -20,9 +21,9 @@ public static class GameScenes
     public static void Register(bool developerTools)
     {
         _developerTools = developerTools;
-        _interactableOutline = EngineHost.Asset<OutlineData>("Default_Interactable_Data")
+        _interactableOutline = Data<OutlineData>("Default_Interactable_Data")
             .Set("_outlineColor", Color.white).Set("_outlineWidth", 5f);
-        _damageOutline = EngineHost.Asset<OutlineData>("Damage_Outline_Data")
+        _damageOutline = Data<OutlineData>("Damage_Outline_Data")
             .Set("_outlineColor", Color.red).Set("_outlineWidth", 8f);
         _itemPrefabs = new[]
         {
@@ -34,7 +35,7 @@ public static class GameScenes
         };
         EngineHost.RegisterResource("OutlineData/Default_Interactable_Data", _interactableOutline);
         EngineHost.RegisterResource("Scripts/Scriptable Objects/Debug/DefaultItemDatabaseArray",
-            EngineHost.Asset<DefaultItemDatabaseData>("DefaultItemDatabaseArray").Set("_itemDatabase", _itemPrefabs));
+            Data<DefaultItemDatabaseData>("DefaultItemDatabaseArray").Set("_itemDatabase", _itemPrefabs));
 
         EngineHost.RegisterScene("MainMenu_UI_Scene", BuildMainMenu);
         EngineHost.RegisterScene("Const Managers", BuildConstManagers);
@@ -45,6 +46,13 @@ public static class GameScenes
 
     #region Helpers
     static T Art<T>(string name) where T : UnityEngine.Object => EngineHost.Asset<T>(name);
+
+    static T Data<T>(string name) where T : ScriptableObject
+    {
+        T asset = ScriptableObject.CreateInstance<T>();
+        asset.name = name;
+        return asset;
+    }
 
     static GameObject Child(GameObject parent, string name, Vector3 localPosition = default, params Type[] components)
     {
@@ -347,21 +355,22 @@ public static class GameScenes
         GameObject collection = EngineHost.Prefab("SkeletonGroup");
         GameObject mob = Child(collection, "Skeleton");
         mob.AddComponent<BoxCollider>().size = new Vector3(1, 4, 1);
+        var agent = mob.AddComponent<NavMeshAgent>();
         var animator = mob.AddComponent<Animator>();
         animator.AddState("Idle", 1f, true);
         animator.AddState("AttackAnimation", 1f, false, "Attacked", (0.3f, "CastDamageSphere"), (0.6f, "StopDamageSphere"));
         animator.AddState("TakeDamage", 1f, false, "TakenDamage");
 
         GameObject dead = EngineHost.Prefab("Skeleton_Dead", typeof(Renderer));
-        mob.AddComponent<Mob_EntityClass>().Set("_thisMobsData", EngineHost.Asset<MobData>("Skeleton_Data"))
+        mob.AddComponent<Mob_EntityClass>().Set("_thisMobsData", Data<MobData>("Skeleton_Data"))
             .Set("_damageOutlineData", _damageOutline).Set("_thisMobsAnimator", animator)
             .Set("_changeModelOnDeath", true).Set("_deadVersion", dead)
-            .Set("_playerLayer", (LayerMask)(1 << PlayerLayer)).Set("_navMeshHolder", mob);
+            .Set("_playerLayer", (LayerMask)(1 << PlayerLayer)).Set("_navMeshHolder", mob).Set("_mobNavAgent", agent);
         return collection;
     }
 
     static CollectionThemesData Theme(string name, RoomThemeName theme, params GameObject[] collections) =>
-        EngineHost.Asset<CollectionThemesData>(name).Set("_roomThemeName", theme).Set("_themedCollections", collections);
+        Data<CollectionThemesData>(name).Set("_roomThemeName", theme).Set("_themedCollections", collections);
 
     static GameObject TableSet()
     {

@@ -168,7 +168,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -253,7 +252,7 @@ namespace UnityEngine
                 }
                 if (inside || enter > exit || enter > best) continue;
                 best = enter;
-                hitInfo = new RaycastHit { collider = c, distance = enter };
+                hitInfo = new RaycastHit { collider = c };
             }
             return hitInfo.collider != null;
         }

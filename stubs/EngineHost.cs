@@ -317,16 +317,7 @@ namespace UnityEngine
         static void DestroyComponent(Component c)
         {
             if (c._destroyed) return;
-            if (c._awakened && c is Behaviour b)
-            {
-                if (b.enabled && c.gameObject.activeInHierarchy) Send(b, "OnDisable");
-                Send(b, "OnDestroy");
-                if (b is MonoBehaviour mono) StopAllCoroutines(mono);
-                _behaviours.Remove(b);
-            }
-            if (c is Collider collider) Physics.Remove(collider);
-            TweenRunner.Kill(c);
-            c._destroyed = true;
+            TearDown(c, c.gameObject.activeInHierarchy);
             c.gameObject._components.Remove(c);
         }
 
@@ -337,22 +328,25 @@ namespace UnityEngine
             foreach (GameObject g in subtree)
             {
                 bool active = g.activeInHierarchy;
-                foreach (Component c in g._components.ToArray())
-                {
-                    if (c._awakened && c is Behaviour b)
-                    {
-                        if (b.enabled && active) Send(b, "OnDisable");
-                        Send(b, "OnDestroy");
-                        if (b is MonoBehaviour mono) StopAllCoroutines(mono);
-                        _behaviours.Remove(b);
-                    }
-                    if (c is Collider collider) Physics.Remove(collider);
-                    TweenRunner.Kill(c);
-                    c._destroyed = true;
-                }
+                foreach (Component c in g._components.ToArray()) TearDown(c, active);
             }
             foreach (GameObject g in subtree) { g._destroyed = true; _objects.Remove(g); }
             go.transform._parent?._children.Remove(go.transform);
+        }
+
+        // OnDisable and OnDestroy for a live behaviour, its coroutines stopped, then marked destroyed.
+        static void TearDown(Component c, bool active)
+        {
+            if (c._awakened && c is Behaviour b)
+            {
+                if (b.enabled && active) Send(b, "OnDisable");
+                Send(b, "OnDestroy");
+                if (b is MonoBehaviour mono) StopAllCoroutines(mono);
+                _behaviours.Remove(b);
+            }
+            if (c is Collider collider) Physics.Remove(collider);
+            TweenRunner.Kill(c);
+            c._destroyed = true;
         }
 
         internal static void DontDestroyOnLoad(Object target)

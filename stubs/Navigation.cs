@@ -10,7 +10,6 @@ namespace UnityEngine.AI
         private Vector3 _destination;
         private bool _hasDestination;
 
-        public float speed { get => _speed; set => _speed = value; }
         public bool isStopped { get; set; }
 
         public bool SetDestination(Vector3 target)

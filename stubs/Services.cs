@@ -12,7 +12,7 @@ using System.Text.Json;
 namespace UnityEngine
 {
     public enum KeyCode { None, A, D, F, S, W, F10, Escape, LeftShift, Keypad2, Keypad8, Mouse0, Mouse4, Mouse5 }
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
     public enum PrimitiveType { Cube }
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }

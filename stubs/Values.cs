@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2})", x, y);
     }
 
     public struct Vector2Int : IEquatable<Vector2Int>
@@ -106,8 +105,6 @@ namespace UnityEngine
         public static Color green => new Color(0, 1, 0);
         public static Color black => new Color(0, 0, 0);
         public static Color white => new Color(1, 1, 1);
-
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
     }
 
     public struct LayerMask
@@ -175,7 +172,7 @@ namespace UnityEngine
             maxExclusive <= minInclusive ? minInclusive : _rng.Next(minInclusive, maxExclusive);
 
         public static float Range(float minInclusive, float maxInclusive) =>
-            minInclusive + (float)_rng.NextDouble() * (maxInclusive - minInclusive);
+            minInclusive + (float)(_rng.Next() / (double)(int.MaxValue - 1)) * (maxInclusive - minInclusive);
 
         // A uniformly distributed rotation.
         public static Quaternion rotation

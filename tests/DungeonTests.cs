@@ -74,7 +74,9 @@ public class DungeonTests
         Assert.True(Object.FindObjectOfType<NavMeshSurface>().HasData);
         Mob_EntityClass[] mobs = Mobs();
         Assert.NotEmpty(mobs);
-        Assert.All(mobs, mob => Assert.NotNull(mob.GetComponent<NavMeshAgent>()));
+        Assert.All(mobs, mob => Assert.True(Play.Get<bool>(mob, "_genNavMeshCompleted")));
+        Assert.All(mobs, mob => Assert.NotSame(mob.GetComponent<NavMeshAgent>(), Play.Get<NavMeshAgent>(mob, "_mobNavAgent")));
+        Assert.DoesNotContain(EngineHost.Lines, line => line.StartsWith("[exception]"));
         Assert.All(mobs, mob => Assert.Equal(CellType.Maze,
             grid[(int)mob.transform.position.x / CellSize, (int)mob.transform.position.z / CellSize].ThisCellType));
 

@@ -32,8 +32,8 @@ public class LooseScriptTests
         mob.transform.position = new Vector3(12, 1, 0);
         var agent = mob.AddComponent<NavMeshAgent>();
         var entity = mob.AddComponent<Mob_EntityClass>();
-        entity.Set("_thisMobsData", EngineHost.Asset<MobData>("Mob_Data")).Set("_thisMobsAnimator", mob.GetComponent<Animator>())
-            .Set("_damageOutlineData", EngineHost.Asset<OutlineData>("Outline_Data")).Set("_mobNavAgent", agent);
+        entity.Set("_thisMobsData", ScriptableObject.CreateInstance<MobData>()).Set("_thisMobsAnimator", mob.GetComponent<Animator>())
+            .Set("_damageOutlineData", ScriptableObject.CreateInstance<OutlineData>()).Set("_mobNavAgent", agent);
         mob.AddComponent<Mob_MovementClass>();
 
         game.Run("wait 30");
