@@ -248,6 +248,7 @@ public class DungeonTests
         for (int i = 0; i < 300 && !animator.GetCurrentAnimatorStateInfo(0).IsName("AttackAnimation"); i++) game.Run("wait 1");
         Assert.Equal("ATTACKING", State());
         for (int i = 0; i < 120 && animator.GetCurrentAnimatorStateInfo(0).IsName("AttackAnimation"); i++) game.Run("wait 1");
+        Assert.False(Play.Get<bool>(mob, "_cooldownOver"));
         Play.Player.GetComponent<PlayerScr_HealthController>().GetPlayerHealthStats(out _, out float health);
         Assert.Equal(90f, health);
         Assert.Equal("slider HealthBar: 90", Play.ScreenLine("slider HealthBar"));
