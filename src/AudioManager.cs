@@ -26,7 +26,7 @@ public class AudioManager : MonoBehaviour
 
     /// <summary>
     /// Lazy accessor. It falls back to a scene search and then to a fresh empty object, so callers
-    /// always get an instance, but a created one has no clips or source assigned.
+    /// always get an instance, but a created one has no clips assigned and makes its own source.
     /// </summary>
     public static AudioManager Instance
     {
@@ -59,6 +59,11 @@ public class AudioManager : MonoBehaviour
             // A second copy arriving with a new scene removes itself so the surviving instance
             // keeps playing.
             Destroy(this.gameObject);
+        }
+
+        if (Master_MusicSource == null)
+        {
+            Master_MusicSource = gameObject.AddComponent<AudioSource>();
         }
 
         // Clears any clip set in the Inspector so nothing plays until music is picked explicitly.

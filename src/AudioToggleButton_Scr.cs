@@ -56,14 +56,14 @@ public class AudioToggleButton_Scr : MonoBehaviour
         {
             Debug.Log("Playing Audio...");
             _audioSource.Play();
-            _imageComponent.sprite = _audio_On_Sprite;
+            if (_hasSeperateImages) { _imageComponent.sprite = _audio_On_Sprite; }
         }
         else
         {
             Debug.Log("Stopping Audio...");
             // Pause rather than Stop, so the next Play resumes from the same point.
             _audioSource.Pause();
-            _imageComponent.sprite = _audio_Off_Sprite;
+            if (_hasSeperateImages) { _imageComponent.sprite = _audio_Off_Sprite; }
         }
     }
 

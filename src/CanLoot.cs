@@ -29,7 +29,7 @@ public class CanLoot : MonoBehaviour, IInteractable
 
         if (this._outlineData == null)
         {
-            this._outlineData = Resources.Load<OutlineData>("/OutlineData/Default_Interactable_Data");
+            this._outlineData = Resources.Load<OutlineData>("OutlineData/Default_Interactable_Data");
         }
         this._outlineData.SetOutlineValues(this._outlineComponent, this.gameObject);
     }
@@ -92,9 +92,8 @@ public class CanLoot : MonoBehaviour, IInteractable
             this._spawnRotation = this.transform.rotation;
         }
 
-        // FindGameObjectWithTag returns null when no object has the tag, and GetComponent would
-        // then throw before the null check.
-        AudioSource playerSFXObj = GameObject.FindGameObjectWithTag("PlayerSFXSource").GetComponent<AudioSource>();
+        // FindGameObjectWithTag returns null when no object has the tag, and then no sound plays.
+        AudioSource playerSFXObj = GameObject.FindGameObjectWithTag("PlayerSFXSource")?.GetComponent<AudioSource>();
 
         if (playerSFXObj != null)
         {

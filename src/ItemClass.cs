@@ -59,21 +59,20 @@ public class ItemClass : MonoBehaviour, IInteractable
             }
             if (this._outlineData == null)
             {
-                this._outlineData = Resources.Load<OutlineData>("/OutlineData/Default_Interactable_Data");
+                this._outlineData = Resources.Load<OutlineData>("OutlineData/Default_Interactable_Data");
             }
             this._outlineData.SetOutlineValues(this._outlineComponent, gameObject);
         }
 
         this._thisRenderer = this.gameObject.GetComponent<Renderer>();
 
-        // With no textures, neither the default nor a random variant is applied. A random texture
-        // with an empty array would throw in Random.Range.
+        // With no textures, neither the default nor a random variant is applied.
         if (this._itemTextures.Length < 1)
         {
             this._usesDefalutVarientTexture = false;
         }
 
-        if (this._randomTwxtureOnSpawn)
+        if (this._randomTwxtureOnSpawn && this._itemTextures.Length > 0)
         {
             SetRandomTexture();
         }
@@ -170,7 +169,7 @@ public class ItemClass : MonoBehaviour, IInteractable
 
             PlayerCoinManager.Instance.AddCoins(this._itemValue);
             UI_Manager.Instance.NotifyPlayer(this._itemName, this._itemValue);
-            AudioSource playerSFXObj = GameObject.FindGameObjectWithTag("PlayerSFXSource").GetComponent<AudioSource>();
+            AudioSource playerSFXObj = GameObject.FindGameObjectWithTag("PlayerSFXSource")?.GetComponent<AudioSource>();
 
             if (playerSFXObj != null)
             {

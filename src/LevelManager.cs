@@ -92,15 +92,20 @@ public class LevelManager : MonoBehaviour
         _playerLevel++;
         CheckLevelIncreases();
     }
+    /// <summary>
+    /// Goes up one level at a time, so a multi-level jump, such as going from 4 to 11, gives the
+    /// bonus of every milestone it passes.
+    /// </summary>
     public void IncrimentPlayerLevel(int amount)
     {
-        _playerLevel += amount;
-        CheckLevelIncreases();
+        for (int i = 0; i < amount; i++)
+        {
+            IncrimentPlayerLevel();
+        }
     }
     /// <summary>
-    /// Only checks the level as it stands after the change. A multi-level jump, such as going from
-    /// 4 to 11, gives no bonus for the milestones it skipped. Level 10 gives both the health and
-    /// the stamina bonus. The null checks only log, so a missing _playerHealth or _playerMovement
+    /// Checks the level as it stands after one step. Level 10 gives both the health and the
+    /// stamina bonus. The null checks only log, so a missing _playerHealth or _playerMovement
     /// still throws below.
     /// </summary>
     private void CheckLevelIncreases()

@@ -192,6 +192,8 @@ public class MainMenu_UI : MonoBehaviour
         {
             return;
         }
+        // One press starts the game; later presses are ignored while the menu unloads.
+        _buttonsEnabled = false;
         PlayButtonInteract_SFX();
 
         _UIManager_scr._gameRunning = true;

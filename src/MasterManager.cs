@@ -95,10 +95,11 @@ public class MasterManager : MonoBehaviour
             }
             Debug.LogWarning(errorMessage.ToString());
         }
-        else
+
         {
-            // Only reached when all five references are already set. Also, the ?? operator skips
-            // Unity's overloaded null check, so a destroyed manager would not be replaced here.
+            // Any reference still unassigned falls back to that manager's singleton. The ??
+            // operator skips Unity's overloaded null check, so a destroyed manager would not be
+            // replaced here.
             _coinManager = _coinManager ?? PlayerCoinManager.Instance;
             _uiManager = _uiManager ?? UI_Manager.Instance;
             _sceneManager = _sceneManager ?? SceneManager_Scr.Instance;

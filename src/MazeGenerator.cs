@@ -310,9 +310,10 @@ public class MazeGenerator : MonoBehaviour
 
         _currentDunGenPhase = CurrentDungeonGenerationPhase.GenerateMaze;
         yield return StartCoroutine(UpdateLoadingScreen_Info());
-        // Carving starts at [0,0] and must run after GenerateRooms, because room cells are already
-        // marked visited and so the maze routes around them rather than through them.
-        yield return StartCoroutine(GenerateMaze(null, _mazeGrid[0, 0])); 
+        // Carving starts at the first cell that is not a room, [0,0] unless a room covers it, and
+        // must run after GenerateRooms, because room cells are already marked visited and so the
+        // maze routes around them rather than through them.
+        yield return StartCoroutine(GenerateMaze(null, _mazeGrid.Cast<MazeCell>().First(cell => !cell.IsVisited))); 
         if (_maze_Generation_Flags_DebugOn)
         {
             Debug.Log("- Maze Created -");
@@ -859,15 +860,15 @@ public class MazeGenerator : MonoBehaviour
         yield return StartCoroutine(UpdateLoadingScreen_Info());
 
         //RECENTRING THE TRIGGER BOX NOT N THE MIDDLE
-        float triggerCentering = _cellSize / 2;
+        float triggerCentering = _cellSize / 2f;
 
         //ADDING TRIGGER GAMEOBJECT AND ATTRIBUTING BOXCOLLIDER OF SIZE ROOM
         BoxCollider roomTrigger;
         GameObject newRoomTriggerGameObj = new GameObject($"RoomTrigger_{startX * _cellSize}_{startZ * _cellSize}");
         // Cells are centred on their grid positions, so the room box centre is shifted back half a
         // cell. For example, startX 2, width 4 and cellSize 4 give 8 + 8 - 2 = 14.
-        float triggerXpos = ((startX * _cellSize) + (roomWidth * _cellSize) / 2) - triggerCentering;
-        float triggerZpos = ((startZ * _cellSize) + (roomDepth * _cellSize) / 2) - triggerCentering;
+        float triggerXpos = ((startX * _cellSize) + (roomWidth * _cellSize) / 2f) - triggerCentering;
+        float triggerZpos = ((startZ * _cellSize) + (roomDepth * _cellSize) / 2f) - triggerCentering;
         newRoomTriggerGameObj.transform.position = new Vector3(triggerXpos, _dungeonHeight + 1, triggerZpos);
         roomTrigger = newRoomTriggerGameObj.AddComponent<BoxCollider>();
         // The box height is _dungeonHeight + 1, so how tall the trigger is depends on the
@@ -961,7 +962,7 @@ public class MazeGenerator : MonoBehaviour
             }
 
             // A candidate passes with a 1 in _doorChance chance. CanPlaceDoor is checked here
-            // against doorCells, which is still empty, so adjacency is not tested at this stage.
+            // against doorCells, which is still empty, so adjacency is tested when doors are placed.
             if (UnityEngine.Random.Range(0, _doorChance) == 0 && CanPlaceDoor(cell, doorCells))
             {
                 validDoorCells.Add(cell);
@@ -979,6 +980,10 @@ public class MazeGenerator : MonoBehaviour
             if (doorCellCount >= _doorCountMax)
             {
                 break;
+            }
+            if (!CanPlaceDoor(cell, doorCells))
+            {
+                continue;
             }
 
             cell.SetCellType(CellType.Door);
@@ -1325,7 +1330,7 @@ public class MazeGenerator : MonoBehaviour
                     continue;
 
                 //Percentage chance of a cell to become an exit if it isn't one already
-                if (UnityEngine.Random.Range(1, 101) < _percentChanceOfExit)
+                if (UnityEngine.Random.Range(1, 101) <= _percentChanceOfExit)
                 {
                     if (_exitGeneration_DebugOn)
                     {
@@ -1481,8 +1486,9 @@ public class MazeGenerator : MonoBehaviour
         if (_player != null)
         {
             //The dungeon spawn is a random location in the maze, but the player must not spawn in a wall thus to spawn at 1.5 into the grid
-            float xPos = UnityEngine.Random.Range(1.5f, _mazeWidth * _cellSize);
-            float zPos = UnityEngine.Random.Range(1.5f, _mazeDepth * _cellSize);
+            // The last cell ends half a cell past its centre, so the far bound is 1.5 inside that edge.
+            float xPos = UnityEngine.Random.Range(1.5f, (_mazeWidth - 0.5f) * _cellSize - 1.5f);
+            float zPos = UnityEngine.Random.Range(1.5f, (_mazeDepth - 0.5f) * _cellSize - 1.5f);
 
             var characterController = _player.GetComponent<CharacterController>();
 

@@ -98,8 +98,8 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
         }
 
 
-        // Until this coroutine adds the agent, _mobNavAgent holds only the serialized value, which
-        // the state routines use without a null check.
+        // Until this coroutine adds the agent, _mobNavAgent holds only the serialized value, and
+        // Update runs no state routine while it is unassigned.
         this.StartCoroutine(SetUpNavMeshAgent());
 
         if (this._outlineComponent == null)
@@ -109,9 +109,7 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
 
         if (this._damageOutlineData == null)
         {
-            // Resources.Load returns null when nothing exists at this path, and the next line
-            // would then throw.
-            this._damageOutlineData = Resources.Load<OutlineData>("/OutlineData/Default_Interactable_Data");
+            this._damageOutlineData = Resources.Load<OutlineData>("OutlineData/Default_Interactable_Data");
         }
         this._damageOutlineData.SetOutlineValues(this._outlineComponent, this.gameObject);
     }
@@ -284,7 +282,7 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
 
         this.CheckIfMobEnabled();
 
-        if (!this._entityIsEnabled) { return; }
+        if (!this._entityIsEnabled || this._mobNavAgent == null) { return; }
 
 
         // The damage sphere is checked before the ATTACKING early return, so hits still land while
@@ -300,9 +298,12 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
         }
         
         // Detection runs first and attack second, so an attack that qualifies overrides MOVING on
-        // the same frame.
-        this.CheckIfDetectPlayer();
-        this.CheckIfAttack(this._playerDistance);
+        // the same frame. Neither runs during a hit reaction, which HitReaction ends.
+        if (_thisMobsState != MobState.TAKING_DAMAGE)
+        {
+            this.CheckIfDetectPlayer();
+            this.CheckIfAttack(this._playerDistance);
+        }
 
         this.Mob_State();
     }
@@ -463,8 +464,8 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
     #region Cooldown
     private void StartAttackCooldown()
     {
-        this._cooldownOver = false;
-        // If _attackCooldown is 0 or less, _cooldownOver stays false and no routine restores it.
+        // With an _attackCooldown of 0 or less the mob may attack again at once.
+        this._cooldownOver = this._attackCooldown <= 0;
         if (this._attackCooldown > 0)
         {
             StartCoroutine(AttackCooldown());

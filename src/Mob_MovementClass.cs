@@ -44,7 +44,7 @@ public class Mob_MovementClass : MonoBehaviour
         }
         else
         {
-            this.PlayerInRange = true;
+            this.PlayerInRange = _playerDistance <= 2 + this._attackRange;
             _mobNavAgent.isStopped = true;
             this._entityClass.ThisMobsAnimatior.SetBool("isMoving", false);
         }

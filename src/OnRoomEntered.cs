@@ -9,9 +9,10 @@ public class OnRoomEntered : MonoBehaviour
 {
     /// <summary>
     /// Static, so every room shares one coroutine handle. Entering a new room stops the previous
-    /// room's lerp even though it was started on another component.
+    /// room's lerp through the room that started it, since only that component can stop it.
     /// </summary>
     private static Coroutine _currentFogLerp;      // Shared so only one fog change runs at a time
+    private static OnRoomEntered _fogLerpRoom;
     private bool _exitTriggerArmed;
     private Collider thisRoomsCollider;
 
@@ -86,37 +87,38 @@ public class OnRoomEntered : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // Any collider arms the exit, not only the player, so an exit by another object can
-        // consume the armed flag.
+        // Any collider arms the exit, but only the player's exit consumes the armed flag.
         this._exitTriggerArmed = true;
 
         if (other.gameObject.tag == "Player")
         {
-            if (_currentFogLerp != null)
+            if (_currentFogLerp != null && _fogLerpRoom != null)
             {
-                StopCoroutine(_currentFogLerp);
+                _fogLerpRoom.StopCoroutine(_currentFogLerp);
                 _currentFogLerp = null;
             }
 
             // Fog closes in faster than it clears
+            _fogLerpRoom = this;
             _currentFogLerp = StartCoroutine(LerpFogEndDistance(this._normalFogEndDistance, this._thisRoomsFogEndDistance, this._fogChangeSpeed / 2f));
         }
     }
 
     private void OnTriggerExit(Collider other)
     {
-        if (!this._exitTriggerArmed) { return; }
+        if (!this._exitTriggerArmed || other.gameObject.tag != "Player") { return; }
 
         this._exitTriggerArmed = false;
 
         if (other.gameObject.tag == "Player")
         {
-            if (_currentFogLerp != null)
+            if (_currentFogLerp != null && _fogLerpRoom != null)
             {
-                StopCoroutine(_currentFogLerp);
+                _fogLerpRoom.StopCoroutine(_currentFogLerp);
                 _currentFogLerp = null;
             }
 
+            _fogLerpRoom = this;
             _currentFogLerp = StartCoroutine(LerpFogEndDistance(this._thisRoomsFogEndDistance, this._normalFogEndDistance, this._fogChangeSpeed));
         }
     }

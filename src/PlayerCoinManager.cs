@@ -131,9 +131,8 @@ public class PlayerCoinManager : MonoBehaviour
         _coinsForNextLevel = GetNewCoinTargetNumber();
         _UIManager.NotifyPlayer("Player Has Leveled Up!");
 
-        // FindGameObjectWithTag returns null when no object has the tag, and the GetComponent call
-        // on it would throw before the null check below runs.
-        AudioSource levelUp_AudioSource = GameObject.FindGameObjectWithTag("PlayerSFXSource").GetComponent<AudioSource>();
+        // FindGameObjectWithTag returns null when no object has the tag, and then no sound plays.
+        AudioSource levelUp_AudioSource = GameObject.FindGameObjectWithTag("PlayerSFXSource")?.GetComponent<AudioSource>();
         if (levelUp_AudioSource != null)
             AudioManager.Instance.Play_PlayerSound(levelUp_AudioSource, SoundEffect.LevelUp);
 

@@ -72,8 +72,9 @@ public class SaveDataManager : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        // Ensure only one instance exists, is persistent, and any duplicates are destroyed
-        if (_instance == null)
+        // Ensure only one instance exists, is persistent, and any duplicates are destroyed. The
+        // getter may already have found this instance before its Awake.
+        if (_instance == null || _instance == this)
         {
             _instance = this;
             DontDestroyOnLoad(gameObject);

@@ -262,8 +262,7 @@ public class SceneManager_Scr : MonoBehaviour
     }
 
     /// <summary>
-    /// MainMenu_UI has no case here, so it falls to the default and passes a null name to the
-    /// coroutine.
+    /// A value with no case falls to the default and passes a null name to the coroutine.
     /// </summary>
     public void WaitWhileLoad(SceneName SceneName, LoadSceneMode loadMode)
     {
@@ -281,6 +280,9 @@ public class SceneManager_Scr : MonoBehaviour
                 break;
             case SceneName.PlayerScene:
                 name = _PlayerScene;
+                break;
+            case SceneName.MainMenu_UI:
+                name = _MainMenuUI_Scene;
                 break;
 
             default:

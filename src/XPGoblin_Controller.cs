@@ -144,12 +144,13 @@ public class XPGoblin_Controller : MonoBehaviour
     {
         if (CheckPlayerDistance())
         {
+            _alternateIdleTriggered = false;
             _thisGoblins_State = Goblin_State.NoticePlayer;
             return;
         }
 
         // The trigger is only set once per alternate idle; this flag is cleared when the state
-        // returns to Idle.
+        // leaves AlternateIdle.
         if (!_alternateIdleTriggered)
         {
             _goblin_animController.SetTrigger("alternateIdle");

@@ -92,7 +92,8 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutine(routine);
+        // Stops the routine only when it runs on this behaviour, as Unity does.
+        public void StopCoroutine(Coroutine routine) { if (routine != null && routine._owner == (object)this) EngineHost.StopCoroutine(routine); }
         public void StopAllCoroutines() => EngineHost.StopAllCoroutines(this);
     }
 

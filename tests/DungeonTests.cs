@@ -54,7 +54,7 @@ public class DungeonTests
     [Fact]
     public void Generation_BuildsTheDungeonBehindTheLoadingScreen_AndHandsOverToItsMobs()
     {
-        Game game = Play.InOverworld(seed: 4);
+        Game game = Play.InOverworld(seed: 3);
         game.Run("press F", "hold W 130");
         var phases = new List<string>();
         var phaseText = Play.Find("LoadingPhase_Info").GetComponent<TMPro.TextMeshProUGUI>();
@@ -123,19 +123,24 @@ public class DungeonTests
     }
 
     [Fact]
-    public void TheMaze_IsCarvedFromTheOrigin_SoEveryCellOutsideTheRoomsIsReached()
+    public void TheMaze_IsCarvedFromTheFirstCellOutsideTheRooms_SoEveryCellOutsideTheRoomsIsReached()
     {
-        Play.InDungeon(seed: 6);
-        MazeCell[,] grid = Grid;
-        var roomCells = Rooms().SelectMany(r => r).ToHashSet();
-        HashSet<(int, int)> reached = ReachableFromOrigin(grid);
-        for (int x = 0; x < 10; x++)
-            for (int z = 0; z < 10; z++)
-                if (!roomCells.Contains((x, z)))
-                {
-                    Assert.True(grid[x, z].IsVisited);
-                    Assert.Contains((x, z), reached);
-                }
+        // With seed 14 a room covers the origin.
+        foreach (int seed in new[] { 6, 14 })
+        {
+            Play.InDungeon(seed: seed);
+            MazeCell[,] grid = Grid;
+            var roomCells = Rooms().SelectMany(r => r).ToHashSet();
+            Assert.Equal(seed == 14, roomCells.Contains((0, 0)));
+            HashSet<(int, int)> reached = ReachableFromOrigin(grid);
+            for (int x = 0; x < 10; x++)
+                for (int z = 0; z < 10; z++)
+                    if (!roomCells.Contains((x, z)))
+                    {
+                        Assert.True(grid[x, z].IsVisited);
+                        Assert.Contains((x, z), reached);
+                    }
+        }
     }
 
     [Fact]
@@ -185,6 +190,16 @@ public class DungeonTests
     }
 
     [Fact]
+    public void ThePlayer_IsDroppedInsideTheMazeWalls()
+    {
+        Play.InDungeon(seed: 34);
+        Vector3 drop = Play.Player.transform.position;
+        float farEdge = 9.5f * CellSize;
+        Assert.InRange(drop.x, -CellSize / 2f, farEdge);
+        Assert.InRange(drop.z, -CellSize / 2f, farEdge);
+    }
+
+    [Fact]
     public void Generation_WorksWithTheRoofOff_AndAnotherMazeSize()
     {
         Play.InDungeon(seed: 9, inspector: g => g.Set("_disableRoofCreation_DebugOn", true).Set("_mazeWidth", 14).Set("_mazeDepth", 8));
@@ -216,9 +231,26 @@ public class DungeonTests
         int width = room.Max(c => c.x) - corner.x + 1, depth = room.Max(c => c.z) - corner.z + 1;
         Assert.Equal(width * depth + 2, RenderSettings.fogEndDistance);
 
+        // Another character walks in and out while the player stays.
+        var walker = new GameObject("Walker", typeof(CharacterController));
+        walker.transform.position = Play.Player.transform.position;
+        game.Run("wait 2");
+        walker.transform.position = new Vector3(-40, 32, -40);
+        game.Run("wait 2");
+
         Play.Player.transform.position = new Vector3(mazeCell.x * CellSize, 32, mazeCell.z * CellSize);
         game.Run("wait 400");
         Assert.Equal(300f, RenderSettings.fogEndDistance);
+
+        // Into a second room while the first one's fog is still clearing.
+        Play.Player.transform.position = new Vector3(corner.x * CellSize, 32, corner.z * CellSize);
+        game.Run("wait 200");
+        Play.Player.transform.position = new Vector3(mazeCell.x * CellSize, 32, mazeCell.z * CellSize);
+        game.Run("wait 60");
+        var second = rooms[1];
+        Play.Player.transform.position = new Vector3(second.Min(c => c.x) * CellSize, 32, second.Min(c => c.z) * CellSize);
+        game.Run("wait 400");
+        Assert.Equal(second.Count + 2, RenderSettings.fogEndDistance);
     }
 
     [Fact]
@@ -255,11 +287,28 @@ public class DungeonTests
     }
 
     [Fact]
+    public void AMobWithNoAttackCooldown_SwingsAgainAsSoonAsItsSwingEnds()
+    {
+        Game game = Play.InDungeon(seed: 11);
+        Mob_EntityClass mob = Mobs()[0].Set("_attackCooldown", 0f);
+        var health = Play.Player.GetComponent<PlayerScr_HealthController>();
+        float current = 100;
+        PutPlayerBy(mob, 6);
+        for (int i = 0; i < 600 && current > 80; i++)
+        {
+            game.Run("wait 1");
+            health.GetPlayerHealthStats(out _, out current);
+        }
+        Assert.Equal(80f, current);
+    }
+
+    [Fact]
     public void AMobThatIsHit_FlashesAndReacts_TakesNoSecondHitMeanwhile_AndDiesIntoItsDeadVersion()
     {
         Game game = Play.InDungeon(seed: 12);
         Mob_EntityClass mob = Mobs()[0];
         Vector3 at = mob.transform.position;
+        PutPlayerBy(mob, 6);
         mob.ChangeHealth(1);
         mob.ChangeHealth(1);
         game.Run("wait 1");
@@ -267,7 +316,13 @@ public class DungeonTests
         Assert.True(mob.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("TakeDamage"));
         Assert.Equal(1f, Play.Get<float>(mob, "_currentHealth"));
 
-        game.Run("wait 60");
+        // The player in sight does not cut the hit reaction short.
+        game.Run("wait 20");
+        Assert.Equal("TAKING_DAMAGE", Play.Get<object>(mob, "_thisMobsState").ToString());
+        Assert.Equal(at, mob.transform.position);
+        Play.Player.transform.position = new Vector3(-40, 32, -40);
+
+        game.Run("wait 40");
         Assert.False(mob.GetComponent<Outline>().enabled);
         mob.ChangeHealth(1);
         game.Run("wait 1");

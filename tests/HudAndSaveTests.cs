@@ -148,6 +148,11 @@ public class HudAndSaveTests
     [Fact]
     public void Music_FadesInTheScenesTrack_AndCrossFadesToTheDungeonsAndBack()
     {
+        EngineHost.Reset();
+        AudioManager.Instance.Play_Music(SceneMusic.GentleStroll);
+        EngineHost.Frame();
+        Assert.DoesNotContain(EngineHost.Lines, line => line.StartsWith("[exception]"));
+
         Game game = Play.InOverworld();
         var music = Play.Find("MusicSource").GetComponent<AudioSource>();
         Assert.Equal("GentleStroll", music.clip.name);

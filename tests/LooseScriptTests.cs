@@ -3,7 +3,8 @@ using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
 
-// Two scripts no scene of the game holds, each put on an object in the running game.
+// Scripts put on an object in the running game: two that no scene of the game holds, and a mob with
+// its inspector fields left empty.
 public class LooseScriptTests
 {
     [Fact]
@@ -34,7 +35,11 @@ public class LooseScriptTests
         var entity = mob.AddComponent<Mob_EntityClass>();
         entity.Set("_thisMobsData", ScriptableObject.CreateInstance<MobData>()).Set("_thisMobsAnimator", mob.GetComponent<Animator>())
             .Set("_damageOutlineData", ScriptableObject.CreateInstance<OutlineData>()).Set("_mobNavAgent", agent);
-        mob.AddComponent<Mob_MovementClass>();
+        var movement = mob.AddComponent<Mob_MovementClass>();
+        movement.MovementEnabled(false);
+        game.Run("wait 2");
+        Assert.False(movement.PlayerInRange);
+        movement.MovementEnabled(true);
 
         game.Run("wait 30");
         Assert.True(mob.transform.position.x < 11.5f);
@@ -42,5 +47,19 @@ public class LooseScriptTests
         float distance = Vector3.Distance(mob.transform.position, Play.Player.transform.position);
         Assert.InRange(distance, 3.4f, 3.5f);
         Assert.True(mob.GetComponent<Mob_MovementClass>().PlayerInRange);
+    }
+
+    [Fact]
+    public void AMob_WithNoAgentOrOutlineDataAssigned_TakesTheDefaultOutline_AndWaitsForItsAgent()
+    {
+        Game game = Play.InOverworld();
+        var mob = new GameObject("Mob");
+        mob.transform.position = new Vector3(4, 1, 0);
+        mob.AddComponent<Mob_EntityClass>().Set("_thisMobsData", ScriptableObject.CreateInstance<MobData>())
+            .Set("_thisMobsAnimator", mob.GetComponent<Animator>());
+        game.Run("wait 30");
+        Assert.DoesNotContain(EngineHost.Lines, line => line.StartsWith("[exception]"));
+        Assert.Equal(5f, mob.GetComponent<Outline>().OutlineWidth);
+        Assert.Equal(new Vector3(4, 1, 0), mob.transform.position);
     }
 }

@@ -13,9 +13,10 @@ public class MenuTests
         Assert.True(SceneManager.GetSceneByName("Const Managers").isLoaded);
         Assert.Null(Play.Player);
 
-        game.Run("click Play", "wait 30");
+        game.Run("click Play", "click Play", "wait 30");
 
         Assert.Equal("scenes: Const Managers, Player Mechanics, Overworld (active)", Play.ScreenLine("scenes:"));
+        Assert.Single(EngineHost.Objects, go => go.CompareTag("Player"));
         Assert.Equal(GameObject.FindGameObjectWithTag("PlayerSpawn").transform.position, Play.Player.transform.position);
         Assert.True(Play.Find("Player_UI_Canvas").GetComponent<Canvas>().enabled);
         Assert.Equal("text CoinCount: \"Coins: 0\"", Play.ScreenLine("text CoinCount"));

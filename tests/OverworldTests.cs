@@ -74,6 +74,9 @@ public class OverworldTests
 
         game.Run("mouse 0 15", "press F");
         Assert.Equal($"text CoinCount: \"Coins: {loot.ItemValue}\"", Play.ScreenLine("text CoinCount"));
+
+        var plainChest = new GameObject("PlainChest", typeof(BoxCollider)).AddComponent<CanLoot>();
+        Assert.Equal(5f, plainChest.GetComponent<Outline>().OutlineWidth);
     }
 
     [Fact]
@@ -134,6 +137,11 @@ public class OverworldTests
         Assert.Equal(110f, maxHealth);
         Assert.Equal(105f, maxStamina);
         Assert.Contains("-> Stamina has increased by 5!", Play.ScreenLine("text Notifications"));
+
+        LevelManager.Instance.IncrimentPlayerLevel(11);
+        health.GetPlayerHealthStats(out maxHealth, out _);
+        movement.GetPlayerStaminaStats(out maxStamina, out _);
+        Assert.Equal((120f, 110f), (maxHealth, maxStamina));
     }
 
     [Fact]
@@ -159,6 +167,21 @@ public class OverworldTests
         Assert.True(goblin.GetCurrentAnimatorStateInfo(0).IsName("PlayerEnterRange_Anim"));
         game.Run("hold S 60", "wait 60");
         Assert.Equal("Idle", State());
+
+        // Noticed just after its alternate idle began, the goblin still plays the next one.
+        for (int frame = 0; frame < 16 * 60 && State() != "AlternateIdle"; frame++) game.Run("wait 1");
+        game.Run("wait 1");
+        Play.Player.transform.position = new Vector3(3, 1, 0);
+        game.Run("wait 60");
+        Assert.Equal("NoticePlayer", State());
+        Play.Player.transform.position = new Vector3(-3, 1, 0);
+        alternate = false;
+        for (int frame = 0; frame < 17 * 60 && !alternate; frame++)
+        {
+            game.Run("wait 1");
+            alternate = goblin.GetCurrentAnimatorStateInfo(0).IsName("tTie_AnimustTie_Anim");
+        }
+        Assert.True(alternate);
     }
 
     [Fact]
