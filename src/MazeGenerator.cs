@@ -500,11 +500,11 @@ public class MazeGenerator : MonoBehaviour
         yield return StartCoroutine(UpdateLoadingScreen_Info());
 
         //ONLY NEED THE WIDTH AND DEPTH FOR THIS
-        for (int x = 0 - 1; x <= _mazeWidth; x++)
+        for (int x = -1; x <= _mazeWidth; x++)
         {
             float xPos = x * _cellSize;
 
-            for (int z = 0 - 1; z <= _mazeDepth; z++)
+            for (int z = -1; z <= _mazeDepth; z++)
             {
                 //RANDOM FLOOR PREFAB SELECTION
                 GameObject randMazeFloorPrefab = _mazeFloorPrefabs[UnityEngine.Random.Range(0, _mazeFloorPrefabs.Length)];
@@ -642,10 +642,10 @@ public class MazeGenerator : MonoBehaviour
         yield return StartCoroutine(UpdateLoadingScreen_Info());
 
         //GET THE MAX NUMBER OF CELLS IN THE MAZE
-        int MaxRoomCount = _mazeWidth * _mazeDepth;
+        int mazeCellCount = _mazeWidth * _mazeDepth;
 
         //TARGET NUMBER OF ROOMS CALCULATED BY MAX NUMBER OF CELLS DIVIDED BY THE ROOM VALUE 
-        int targetRoomCount = MaxRoomCount / _roomSizeFactor;
+        int targetRoomCount = mazeCellCount / _roomSizeFactor;
 
         //FAILURE COUNT TO KEEP TRACK OF WHEN THE GENERATION STOPS
         int failureCount = 0;
@@ -1029,8 +1029,7 @@ public class MazeGenerator : MonoBehaviour
         {
             // The door cell is compared by grid coordinates taken from its world position, and
             // only directly adjacent (orthogonal) cells block placement.
-            int checker = (int)door.transform.position.x / _cellSize;
-            int dx = Mathf.Abs(checker - x);
+            int dx = Mathf.Abs((int)door.transform.position.x / _cellSize - x);
             int dz = Mathf.Abs((int)door.transform.position.z / _cellSize - z);
 
             //IF CELLS ARE DIRECTLY ADJACENT, DON'T PLACE A DOOR
@@ -1154,7 +1153,7 @@ public class MazeGenerator : MonoBehaviour
                         parentCellArray.transform.position = cellPosition;
 
                         //INSTANTIATE THE ITEM SPAWN PATTERN
-                        var instance = (GameObject)Instantiate((UnityEngine.Object)thisRooms_Theme.GetRandomThemedCollection(),
+                        var instance = (GameObject)Instantiate(thisRooms_Theme.GetRandomThemedCollection(),
                                                                 _dungeonScene);
 
                         instance.transform.position = cellPosition;
@@ -1367,7 +1366,7 @@ public class MazeGenerator : MonoBehaviour
             GameObject doorCube = GameObject.CreatePrimitive(PrimitiveType.Cube);
             doorCube.GetComponent<Renderer>().material.color = Color.red;
             doorCube.name = $"DebugCube-{cell.transform.position}";
-            doorCube.transform.transform.position = cell.transform.position;
+            doorCube.transform.position = cell.transform.position;
             doorCube.transform.localScale = new Vector3(1, 10, 1);
             doorCube.transform.SetParent(_mazeExitHolder.transform, true);
         }
@@ -1434,7 +1433,7 @@ public class MazeGenerator : MonoBehaviour
                 monsterCollectionParent.transform.position = pos;
 
                 //LIST OF MONSTERS - GRABBIN' A COLLECTION
-                var monsterCollectionInstance = (GameObject)Instantiate((UnityEngine.Object)_dungeonMobCollectionsPrefabs[
+                var monsterCollectionInstance = (GameObject)Instantiate(_dungeonMobCollectionsPrefabs[
                     UnityEngine.Random.Range(0, _dungeonMobCollectionsPrefabs.Length)],
                     _dungeonScene);
 
@@ -1559,11 +1558,9 @@ public class MazeGenerator : MonoBehaviour
 
     IEnumerator UpdateLoadingScreen_Info()
     {
-        string phaseMessage, phaseMessageEnumValue;
-
         // Phases missing from the table show "---". CreateRoomTrigger and SetUpBanners overwrite
         // the phase while rooms and objects are being built.
-        phaseMessage = _phaseMessages.TryGetValue(_currentDunGenPhase, out phaseMessageEnumValue) ? phaseMessageEnumValue : "---";
+        string phaseMessage = _phaseMessages.TryGetValue(_currentDunGenPhase, out string tableMessage) ? tableMessage : "---";
 
         _sceneLoader.ChangeDungeonLoadingScreen_CurrentPhaseInfo(phaseMessage);
 
