@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Serialization;
 
 /// <summary>
 /// Stats a mob copies in its Start.
@@ -13,12 +14,12 @@ public class MobData : ScriptableObject
     [SerializeField] private float _attackDamage = 10;
     [SerializeField] private float _attackRange = 1.5f;
     [SerializeField] private float _attackHeight = 2;
-    [SerializeField] private float _attackSphereCircumfrence = 1.5f;
+    [SerializeField, FormerlySerializedAs("_attackSphereCircumfrence")] private float _attackSphereRadius = 1.5f;
 
     public float MaximumHealth => _maximumHealth;
     public float CurrentHealth => _currentHealth;
     public float AttackDamage => _attackDamage;
     public float AttackRange => _attackRange;
     public float AttackHeight => _attackHeight;
-    public float AttackSphereCircumfrence => _attackSphereCircumfrence;
+    public float AttackSphereRadius => _attackSphereRadius;
 }

@@ -35,7 +35,7 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
     [Space]
     [Header("Attack Settings")]
     private float _attackRange;                 // Distance to player the mob will attempt to 
-    private float _attackSphereCircumference;   // Radius of the sphere a mob will hit
+    private float _attackSphereRadius;          // Radius of the sphere a mob will hit
     private float _attackDamage;               
     [SerializeField] private LayerMask _playerLayer;
     [SerializeField] private GameObject _navMeshHolder;
@@ -74,7 +74,7 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
         this._attackDamage = this._thisMobsData.AttackDamage;
         this._attackRange = this._thisMobsData.AttackRange;
         this._attackHeight = this._thisMobsData.AttackHeight;
-        this._attackSphereCircumference = this._thisMobsData.AttackSphereCircumfrence;
+        this._attackSphereRadius = this._thisMobsData.AttackSphereRadius;
 
         this._thisMobsState = MobState.IDLE;
 
@@ -400,7 +400,7 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
 
         // Calculate attack position
         Vector3 attackPosition = this.transform.position + this.transform.forward * this._attackRange + this.transform.up * this._attackHeight;
-        Collider[] hitColliders = Physics.OverlapSphere(attackPosition, this._attackSphereCircumference, this._playerLayer);
+        Collider[] hitColliders = Physics.OverlapSphere(attackPosition, this._attackSphereRadius, this._playerLayer);
 
         // Loop through all detected objects
         foreach (Collider collider in hitColliders)
@@ -416,7 +416,7 @@ public class Mob_EntityClass : MonoBehaviour, IHasHealth
     private void OnDrawGizmosSelected()
     {
         Gizmos.color = Color.green;
-        Gizmos.DrawWireSphere(transform.position + transform.forward * this._attackRange + transform.up * this._attackHeight, this._attackSphereCircumference);
+        Gizmos.DrawWireSphere(transform.position + transform.forward * this._attackRange + transform.up * this._attackHeight, this._attackSphereRadius);
     }
 
     public void DisableTakeDamage()
