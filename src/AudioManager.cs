@@ -104,11 +104,10 @@ public class AudioManager : MonoBehaviour
         Master_MusicSource.Stop();
         Master_MusicSource.clip = SelectMusic(newMusic);
 
-        float targetVolume = musicVolume;
         Master_MusicSource.volume = 0f;
 
         Master_MusicSource.Play();
-        FadeInVolume(targetVolume, 2f);
+        FadeInVolume(musicVolume, 2f);
     }
 
     private void FadeInVolume(float targetVolume, float fadeDuration)

@@ -100,7 +100,7 @@ public class CanLoot : MonoBehaviour, IInteractable
             AudioManager.Instance.Play_PlayerSound(playerSFXObj, SoundEffect.PickUpItem);
         }
 
-        GameObject newLootItem = Instantiate(
+        Instantiate(
             ItemDatabaseManager.Instance.GetPrefab_ByID(this._lootItemID),
             this.transform.position + (Vector3.up / 3) * 2,
             this._spawnRotation);

@@ -306,7 +306,7 @@ public class UI_Manager : MonoBehaviour
         // Levels below 1000 are shown in full; larger ones use K or M notation.
         if (newPlayerLevel < 1000)
         {
-            _playerLevel.text = string.Format("{0}", newPlayerLevel); ;
+            _playerLevel.text = string.Format("{0}", newPlayerLevel);
             return;
         }
 
@@ -413,8 +413,7 @@ public class UI_Manager : MonoBehaviour
 
         foreach (var note in _notificationQueue)
         {
-            string prompt = note.Item1;
-            notificationText.Append(prompt); // Append each notification
+            notificationText.Append(note.Item1); // Append each notification
         }
 
         _playerNotification.text = notificationText.ToString(); // Display the combined notifications
