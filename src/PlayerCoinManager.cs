@@ -145,25 +145,25 @@ public class PlayerCoinManager : MonoBehaviour
     /// </summary>
     private int GetNewCoinTargetNumber()
     {
-        float playerLevelPower = 0;
+        float levelFactor = 0;
         float additionalConst = 0;
         int currentPlayerLevel = _LevelManager.GetPlayerLevel();
         if (currentPlayerLevel <= 4)
         {
-            playerLevelPower = 0.2429f;
+            levelFactor = 0.2429f;
             additionalConst = 0;
         } else if(currentPlayerLevel <= 10)
         {
-            playerLevelPower = 0.11f;
+            levelFactor = 0.11f;
             additionalConst = 16.96f;
         }
         else
         {
-            playerLevelPower = 0.05f;
+            levelFactor = 0.05f;
             additionalConst = 64.96f;
         }
 
-        return Mathf.CeilToInt(_base_coins_for_level * Mathf.Pow(currentPlayerLevel,2f) * playerLevelPower + additionalConst);
+        return Mathf.CeilToInt(_base_coins_for_level * Mathf.Pow(currentPlayerLevel,2f) * levelFactor + additionalConst);
     }
 
     public void SetNumOfCoins(int Coins)

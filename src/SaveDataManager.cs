@@ -221,12 +221,12 @@ public class SaveDataManager : MonoBehaviour
         // Load and update player
         _levelManager.SetPlayersLevel(_saveData.level);
         _playerCoinManager.SetNumOfCoins(_saveData.numOfCoins);
-        GameObject _playerObj = GameObject.FindGameObjectWithTag("Player");
-        if (_playerObj != null)
+        GameObject playerObj = GameObject.FindGameObjectWithTag("Player");
+        if (playerObj != null)
         {
-            _playerObj.GetComponent<PlayerScr_HealthController>().SetHealth(_saveData.currentHealth, _saveData.maxHealth);
+            playerObj.GetComponent<PlayerScr_HealthController>().SetHealth(_saveData.currentHealth, _saveData.maxHealth);
             // SetStamina takes the maximum as an int, so a fractional max such as 99.5 becomes 99.
-            _playerObj.GetComponent<FirstPersonPlayerMovement>().SetStamina(_saveData.currentStamina, (int)_saveData.maxStamina);
+            playerObj.GetComponent<FirstPersonPlayerMovement>().SetStamina(_saveData.currentStamina, (int)_saveData.maxStamina);
         }
         else
         {
