@@ -96,17 +96,14 @@ public class MasterManager : MonoBehaviour
             Debug.LogWarning(errorMessage.ToString());
         }
 
-        {
-            // Any reference still unassigned falls back to that manager's singleton. The ??
-            // operator skips Unity's overloaded null check, so a destroyed manager would not be
-            // replaced here.
-            _coinManager = _coinManager ?? PlayerCoinManager.Instance;
-            _uiManager = _uiManager ?? UI_Manager.Instance;
-            _sceneManager = _sceneManager ?? SceneManager_Scr.Instance;
-            _editorManager = _editorManager ?? EditorManager.Instance;
-            _playerLevelManager = _playerLevelManager ?? LevelManager.Instance;
-
-        }
+        // Any reference still unassigned falls back to that manager's singleton. The ??
+        // operator skips Unity's overloaded null check, so a destroyed manager would not be
+        // replaced here.
+        _coinManager = _coinManager ?? PlayerCoinManager.Instance;
+        _uiManager = _uiManager ?? UI_Manager.Instance;
+        _sceneManager = _sceneManager ?? SceneManager_Scr.Instance;
+        _editorManager = _editorManager ?? EditorManager.Instance;
+        _playerLevelManager = _playerLevelManager ?? LevelManager.Instance;
     }
     public MonoBehaviour GetManager(ManagerType type)
     {

@@ -23,7 +23,7 @@ public class RotateSkybox : MonoBehaviour
     }
 
     /// <summary>
-    // Check whether the overworld scene is currently active.
+    /// Check whether the overworld scene is currently active.
     /// </summary>
     private bool IsOverworldSceneActive()
     {
